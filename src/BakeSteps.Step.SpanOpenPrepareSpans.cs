@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+
+namespace Base.Nav
+{
+    /// <summary>
+    /// Turns each solid span that passes OpenFieldFlags into an open span. It runs from the span's
+    /// top to the next solid span's top and keeps the column order.
+    /// </summary>
+    public class PrepareSpans : BakeStep
+    {
+        protected override IEnumerable<BakeProcessStatus> Self(BakeArea area, BakeConfig config, BakeData data)
+        {
+            HeightFieldOpen target = data.HeightFieldOpen;
+            for (int widthIdx = 0; widthIdx < area.DepthCount; widthIdx++)
+            {
+                for (int depthIdx = 0; depthIdx < area.WidthCount; depthIdx++)
+                {
+                    HeightSpanOpen first = null;
+                    HeightSpanOpen prev = null;
+
+                    for (HeightSpanSolid span = data.HeightFieldSolid[depthIdx, widthIdx]; span; span = span.Next)
+                    {
+                        // HasFlag passes only when every bit of OpenFieldFlags is set.
+                        if (!span.Flags.HasFlag(config.OpenFieldFlags))
+                        {
+                            continue;
+                        }
+
+                        var floor = span.Max;
+                        // The topmost span reaches the area's ceiling, so a top at 10 with 64
+                        // height cells gives a height of 54.
+                        var ceiling = span.Next?.Max ?? area.HeightCount;
+
+                        var a = new HeightSpanOpen(depthIdx, widthIdx, floor, ceiling - floor);
+
+                        if (!first)
+                        {
+                            first = a;
+                        }
+
+                        if (prev)
+                        {
+                            prev.Next = a;
+                        }
+
+                        prev = a;
+                    }
+
+                    // Columns with no passing span are left as they were.
+                    if (first)
+                    {
+                        target.Spans.Replace(depthIdx, widthIdx, first);
+                    }
+                }
+            }
+
+            yield return new BakeProcessStatus(data, this, 0);
+        }
+    }
+}

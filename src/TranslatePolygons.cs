@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Rendering;
+
+namespace Base.Nav {
+    public class TranslatePolygons : BakeStep {
+        protected override IEnumerable<BakeProcessStatus> Self(BakeArea area, BakeConfig config, BakeData data) {
+            PolyMeshField field = data.PolyField;
+
+            //Converting verts
+            Vector3[] worldSpaceVerts = new Vector3[field.VertCount];
+
+            List<int> indices = new(field.PolyCount);
+
+            for (int i = 0; i < field.VertCount; i++) {
+                int x = field.verts[3 * i + 0];
+                int y = field.verts[3 * i + 1];
+                int z = field.verts[3 * i + 2];
+
+                // Grid coordinates become world space: x and z are scaled by cell size, y by cell
+                // height, and then shifted by the area origin.
+                Vector3 vert = area.Origin + new Vector3(
+                    x * area.CellSize,
+                    y * area.CellHeight,
+                    z * area.CellSize
+                );
+
+                worldSpaceVerts[i] = vert;
+            }
+
+            //Converting polys
+            //Only the first three vertexes of each polygon are turned into a triangle
+            int maxVertsPerPoly = field.MaxVertsPerPoly;
+
+            for (int i = 0; i < field.PolyCount; i++) {
+                // The stride is twice the vertex limit because each polygon record also holds
+                // neighbour slots.
+                int apidx = 2 * maxVertsPerPoly * i;
+                int apidx1 = field.polys[apidx + 0];
+                int apidx2 = field.polys[apidx + 1];
+                int apidx3 = field.polys[apidx + 2];
+
+                indices.Add(apidx1);
+                indices.Add(apidx2);
+                indices.Add(apidx3);
+            }
+
+            data.mesh.SetVertices(worldSpaceVerts);
+            data.mesh.SetIndices(indices, MeshTopology.Triangles, 0);
+
+            yield return new(data, this, 0);
+        }
+    }
+}
