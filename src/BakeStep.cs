@@ -25,13 +25,6 @@ namespace Base.Nav
         }
     }
 
-    public interface IBakeStep
-    {
-        StepInfo Info { get; }
-        void Reset();
-        IEnumerable<BakeProcessStatus> Build(BakeArea area, BakeConfig config, BakeData data);
-    }
-
     public abstract class BakeStep : IBakeStep
     {
         private readonly Stopwatch timer;

@@ -4,6 +4,16 @@ using System.Linq;
 namespace Base.Nav
 {
     /// <summary>
+    /// Values of StepInfo.Status; 0 means the step has not run.
+    /// </summary>
+    public static class Step
+    {
+        public const int Running = 1;
+        public const int Ok = 2;
+        public const int Error = 3;
+    }
+
+    /// <summary>
     /// Tree node describing a bake step. Children are copied into an array at construction, so
     /// later changes to the source sequence are not seen.
     /// </summary>
