@@ -252,9 +252,8 @@ namespace Base.Nav
         }
 
         /// <summary>
-        /// Maps a position to the nearest grid index per axis. InverseLerp clamps, so points
-        /// outside the area land on index 0 or MaxIndex. With size 10 and MaxIndex 20, x = 2.6
-        /// gives round(5.2) = 5.
+        /// Maps a position to the index of the cell that holds it per axis, cell size on x and z
+        /// and cell height on y, clamped to the grid. With cell 0.5, x = 2.8 gives floor(5.6) = 5.
         /// </summary>
         private Vector3Int PositionToId(BakeArea target, Vector3 position)
         {
@@ -263,8 +262,8 @@ namespace Base.Nav
             position -= target.Origin;
             for (int i = 0; i < 3; i++)
             {
-                var val = Mathf.InverseLerp(0, target.Size[i], position[i]);
-                idx[i] = Mathf.RoundToInt(Mathf.Lerp(0, target.MaxIndex[i], val));
+                var cell = i == 1 ? target.CellHeight : target.CellSize;
+                idx[i] = Mathf.Clamp(NavUtils.FloorToInt(position[i] / cell), 0, target.MaxIndex[i] - 1);
             }
 
             return idx;

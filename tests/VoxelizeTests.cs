@@ -1,0 +1,28 @@
+using UnityEngine;
+using Xunit;
+
+namespace Base.Nav.Tests
+{
+    public class VoxelizeTests
+    {
+        [Fact]
+        public void WallInsideACellGivesSolidSpansInThatColumn()
+        {
+            using var scene = new TestScene(new Vector3(0, -0.5f, 0), new Vector3(10, 3, 10), 0.5f);
+            scene.AddFloor(10);
+            // A wall 1 m high along z at x = 2.8, inside column 5 (2.5 to 3.0).
+            scene.AddMesh(default, new[] { new Vector3(2.8f, 0, 2), new Vector3(2.8f, 1, 2), new Vector3(2.8f, 1, 8), new Vector3(2.8f, 0, 8) },
+                0, 1, 2, 0, 2, 3);
+
+            scene.Bake();
+
+            for (int d = 4; d < 16; d++)
+            {
+                var span = scene.Data.HeightFieldSolid[5, d];
+                while (span.Next) span = span.Next;
+                // The top of the column is the wall's top, 1.5 m above the area's bottom.
+                Assert.Equal(15, span.Max);
+            }
+        }
+    }
+}
