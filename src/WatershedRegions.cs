@@ -46,18 +46,23 @@ namespace Base.Nav
             MergeNeighbouringMaxima(regions);
             AdjustRegions(regions);
 
-            // Each level floods only one ring outward per region, so a wide plateau may stay
-            // partly unassigned.
+            // Each flood grows a region by one ring, so at each level all regions are flooded again
+            // until none grows; a region then holds every span it reaches at or above the level.
             int h = localMax;
             int it = 1;
             var processed = new HashSet<HeightSpanOpen>();
             for(; h >= localMin; h--)
             {
-                for(int i = 0; i < regions.Count; i++)
+                bool grown;
+                do
                 {
-                    processed.Clear();
-                    FloodNeighbours(regions[i], h, processed);
-                }
+                    grown = false;
+                    for(int i = 0; i < regions.Count; i++)
+                    {
+                        processed.Clear();
+                        grown |= FloodNeighbours(regions[i], h, processed);
+                    }
+                } while(grown);
                 it++;
             }
 
@@ -67,7 +72,7 @@ namespace Base.Nav
             yield return new BakeProcessStatus(data, this);
         }
 
-        private void FloodNeighbours(Region region, int waterLevel, HashSet<HeightSpanOpen> processed)
+        private bool FloodNeighbours(Region region, int waterLevel, HashSet<HeightSpanOpen> processed)
         {
             var neighbours = new HashSet<HeightSpanOpen>();
 
@@ -99,6 +104,7 @@ namespace Base.Nav
             }
 
             region.spans.AddRange(neighbours);
+            return neighbours.Count > 0;
         }
 
         /// <summary>
