@@ -12,14 +12,14 @@ namespace Base.Nav
 
             foreach (var span in HeightSpanSolid.AllSpans(data.HeightFieldSolid))
             {
-                if (span.Flags.HasFlag(SpanFlags.NotWalkable))
+                if (!span.Flags.HasFlag(SpanFlags.Walkable))
                 {
                     continue;
                 }
 
                 var floor = span.Max;
                 // The top span has no span above it, so it always keeps its flags.
-                var ceiling = span.Next?.Max ?? int.MaxValue;
+                var ceiling = span.Next?.Min ?? int.MaxValue;
 
                 if (ceiling - floor >= minTraversableAreaCountUp)
                 {

@@ -32,7 +32,7 @@ namespace Base.Nav
 
                                 // Headroom is measured over the shared vertical range, from the
                                 // higher floor to the lower ceiling.
-                                if (NavUtils.Min(span.Ceiling, nSpan.Ceiling) - bot < config.MinTraversableHeight)
+                                if ((NavUtils.Min(span.Ceiling, nSpan.Ceiling) - bot) * area.CellHeight < config.MinTraversableHeight)
                                 {
                                     continue;
                                 }

@@ -4,7 +4,7 @@ namespace Base.Nav
 {
     /// <summary>
     /// Turns each solid span that passes OpenFieldFlags into an open span. It runs from the span's
-    /// top to the next solid span's top and keeps the column order.
+    /// top to the next solid span's bottom and keeps the column order.
     /// </summary>
     public class PrepareSpans : BakeStep
     {
@@ -29,7 +29,7 @@ namespace Base.Nav
                         var floor = span.Max;
                         // The topmost span reaches the area's ceiling, so a top at 10 with 64
                         // height cells gives a height of 54.
-                        var ceiling = span.Next?.Max ?? area.HeightCount;
+                        var ceiling = span.Next?.Min ?? area.HeightCount;
 
                         var a = new HeightSpanOpen(depthIdx, widthIdx, floor, ceiling - floor);
 
