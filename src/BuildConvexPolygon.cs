@@ -190,9 +190,9 @@ namespace Base.Nav {
                         int mergeStateCursor = 0;
 
                         //This merges out polygon A properly
-                        for (int k = 0; k < aVertsCount; k++) {
-                            // Starting after the shared vertex in A walks all of A around to the
-                            // other end of the shared edge.
+                        for (int k = 0; k < aVertsCount - 1; k++) {
+                            // Starts at the far end of the shared edge and walks A around, stopping
+                            // before the edge's near end, which B's walk starts with.
                             flatMergingPairs[mergeStateCursor++] = flatMergedPolygons[bestPolygonAIdx + (bestMergeVertIdxInA + k + 1) % aVertsCount];
                         }
 

@@ -29,7 +29,7 @@ namespace Base.Nav {
             }
 
             //Converting polys
-            //Only the first three vertexes of each polygon are turned into a triangle
+            //Each polygon becomes a fan of triangles from its first vertex, up to its first -1
             int maxVertsPerPoly = field.MaxVertsPerPoly;
 
             for (int i = 0; i < field.PolyCount; i++) {
@@ -37,12 +37,12 @@ namespace Base.Nav {
                 // neighbour slots.
                 int apidx = 2 * maxVertsPerPoly * i;
                 int apidx1 = field.polys[apidx + 0];
-                int apidx2 = field.polys[apidx + 1];
-                int apidx3 = field.polys[apidx + 2];
 
-                indices.Add(apidx1);
-                indices.Add(apidx2);
-                indices.Add(apidx3);
+                for (int j = 2; j < maxVertsPerPoly && field.polys[apidx + j] != -1; j++) {
+                    indices.Add(apidx1);
+                    indices.Add(field.polys[apidx + j - 1]);
+                    indices.Add(field.polys[apidx + j]);
+                }
             }
 
             data.mesh.SetVertices(worldSpaceVerts);
