@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 using UnityEngine;
 
 namespace Base.Nav
@@ -12,6 +14,19 @@ namespace Base.Nav
         [SerializeField] BakeData data;
         [SerializeField] SceneGeometry geometry;
 
+        readonly BakeSteps steps = new BakeSteps(
+            new HeightFieldSolidBuilder(),
+            new HeightFieldOpenBuilder(),
+            new RegionBuilder(),
+            new ContourBuilder(),
+            new PolyMeshBuilder(),
+            new NavGraphExporter());
+
+        /// <summary>
+        /// Progress of the last bake, a node per stage with its substeps as children.
+        /// </summary>
+        public IEnumerable<StepInfo> StepInfos => steps.StepInfos;
+
         /// <summary>
         /// Each area starts from cleared data, so a later area replaces the results of an earlier
         /// one. The first status with a nonzero result stops the whole bake.
@@ -19,13 +34,6 @@ namespace Base.Nav
         [ContextMenu("Bake")]
         public void Bake()
         {
-            var steps = new BakeSteps(
-                new HeightFieldSolidBuilder(),
-                new HeightFieldOpenBuilder(),
-                new RegionBuilder(),
-                new ContourBuilder(),
-                new PolyMeshBuilder(),
-                new NavGraphExporter());
             var runner = new BakeProcessRunner();
 
             foreach (BakeArea area in config.Areas)

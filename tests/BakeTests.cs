@@ -1,0 +1,41 @@
+using System.Linq;
+
+using UnityEngine;
+using Xunit;
+
+namespace Base.Nav.Tests
+{
+    public class BakeTests
+    {
+        [Fact]
+        public void BakeMeshesTheFloorAroundTheBoxAndNotUnderIt()
+        {
+            using var scene = new TestScene(new Vector3(0, -0.5f, 0), new Vector3(10, 4.5f, 10));
+            scene.AddFloor(10);
+            scene.AddBox(new Vector3(4, 0, 4), new Vector3(6, 1.5f, 6));
+
+            scene.Bake();
+
+            bool AtFloor(Vector3 p) => System.Math.Abs(p.y) < 0.05f;
+            // 100 m² less the 4 m² box, give or take a ring of cells around the box.
+            Assert.InRange(scene.NavArea(AtFloor), 96f - 2.25f, 96f + 0.01f);
+            Assert.Equal(0f, scene.NavArea(p => AtFloor(p) && TestScene.Inside(p, 4, 4, 6, 6)));
+        }
+
+        [Fact]
+        public void ContourCheckFailureStopsTheBakeWithAnError()
+        {
+            using var scene = new TestScene(new Vector3(0, -0.5f, 0), new Vector3(10, 4.5f, 10), 0.5f);
+            scene.AddFloor(10);
+            scene.AddBox(new Vector3(6.74f, 0, 8.12f), new Vector3(8.62f, 1.32f, 9.45f));
+
+            string log = scene.Bake();
+
+            Assert.Contains("Error: Bake of Area failed in ProcessBorderSpans", log);
+            var contours = scene.Baker.StepInfos.Single(s => s.Name == nameof(ContourBuilder));
+            Assert.Equal(Step.Error, contours.Children.Single(s => s.Name == "ProcessBorderSpans").Status);
+            Assert.All(scene.Baker.StepInfos.SkipWhile(s => s != contours).Skip(1), s => Assert.Equal(0, s.Status));
+            Assert.Null(scene.Data.PolyField);
+        }
+    }
+}
