@@ -218,7 +218,7 @@ namespace Base.Nav
                     var island = current.Next;
                     while (true)
                     {
-                        if (!island || island.Min < heightIdxMax + 1)
+                        if (!island || island.Min > heightIdxMax + 1)
                         {
                             //No more islands, we're done
                             current.Max = heightIdxMax;
