@@ -95,8 +95,11 @@ namespace Base.Nav
                 {
                     // Divided by 5, a straight step of 10 becomes 2.
                     span.DistanceToBorder /= 5;
-                    target.BorderMaxDistance = NavUtils.Max(target.BorderMaxDistance, span.DistanceToBorder);
-                    target.BorderMinDistance = NavUtils.Min(target.BorderMinDistance, span.DistanceToBorder);
+                    lock (target)
+                    {
+                        target.BorderMaxDistance = NavUtils.Max(target.BorderMaxDistance, span.DistanceToBorder);
+                        target.BorderMinDistance = NavUtils.Min(target.BorderMinDistance, span.DistanceToBorder);
+                    }
                 }
             });
 
