@@ -52,8 +52,8 @@ namespace Base.Nav
                     sum += neighbour.DistanceToBorder;
                 }
 
-                // Example: sum 45 gives (5 + 45) / 9 = 5.56, which rounds to 6.
-                newDists.Add(span, NavUtils.RoundToInt((5 + sum) / 9.0f));
+                // Example: sum 50 gives 50 / 9 = 5.56, which rounds to 6.
+                newDists.Add(span, NavUtils.RoundToInt(sum / 9.0f));
             }
 
             // The min and max are rebuilt from the smoothed values; with no spans they stay at
