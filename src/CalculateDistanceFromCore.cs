@@ -23,7 +23,7 @@ namespace Base.Nav
             foreach(var region in regions)
             {
                 if(region.core.RegionID == region.ID)
-                    region.core.DistanceToRegionCore = 0;
+                    region.core.DistanceToRegionCore = distMap[region.core] = 0;
             }
 
             bool iterate = false;
@@ -65,9 +65,9 @@ namespace Base.Nav
                             if(corner && corner.DistanceToRegionCore != -1)
                                 dist = NavUtils.Min(dist, corner.DistanceToRegionCore + 15);
 
-                            // The stored value is only raised here, and each raise counts as a
-                            // change that forces another pass.
-                            if(distMap[span] < 0 || distMap[span] < dist)
+                            // The stored value is only lowered here, and each change forces another
+                            // pass.
+                            if(distMap[span] < 0 || distMap[span] > dist)
                             {
                                 distMap[span] = dist;
                                 count++;
@@ -79,13 +79,17 @@ namespace Base.Nav
                 iterate = false;
                 Parallel.ForEach(distMap.Keys, (span, state) =>
                 {
-                    // Example: a stored 30 becomes 6 after the division by five.
-                    span.DistanceToRegionCore = distMap[span] / 5;
+                    span.DistanceToRegionCore = distMap[span];
                     if(span.RegionID != -1 && span.DistanceToRegionCore < 0)
                         iterate = true;
                 });
                 k++;
             } while (count > 0);
+
+            // Example: a stored 30 becomes 6 after the division by five.
+            foreach(var span in distMap.Keys)
+                if(span.DistanceToRegionCore > 0)
+                    span.DistanceToRegionCore /= 5;
 
             yield return new BakeProcessStatus(data, this);
         }
