@@ -52,9 +52,8 @@ namespace Base.Nav
                 if(!canRemove)
                     continue;
 
-                // Every flood uses the same regionID, RegionCount, and the count is not raised, so
-                // new spans take the ID equal to the old count.
-                PartialFloodRegion(startSpan, startDir, regionID, cacheSpans, cacheDist);
+                // Each flood takes the next new ID, and RegionCount is raised past them below.
+                PartialFloodRegion(startSpan, startDir, regionID++, cacheSpans, cacheDist);
             }
 
             hf.RegionCount = regionID;
@@ -239,9 +238,7 @@ namespace Base.Nav
             {
                 int clockWise = (dir + 1) & 3;
                 int commonClockWise = (dir + 2) & 3;
-                // Both common directions are (dir + 2) & 3, so the clockwise and counter-clockwise
-                // checks use the same side.
-                int commonCounterClockWise = (dir + 2) & 3;
+                int commonCounterClockWise = (dir + 3) & 3;
                 var selectedRegionID = SelectedRegionID(cornerSpan, clockWise, commonClockWise, cacheNeighbours);
                 if(selectedRegionID == cornerSpan.RegionID)
                 {

@@ -43,5 +43,58 @@ namespace Base.Nav.Tests
                 Assert.Equal((15 * System.Math.Min(dx, dz) + 10 * System.Math.Abs(dx - dz)) / 5, span.DistanceToRegionCore);
             }
         }
+    
+        /// <summary>
+        /// Open spans 3 m high on a flat floor, one per letter of the rows (a is region 0, b is 1,
+        /// '.' is no span), linked as the bake links them; row index is depth, column is width.
+        /// </summary>
+        static void Field(TestScene scene, params string[] rows)
+        {
+            var data = scene.Data;
+            data.HeightFieldOpen = new HeightFieldOpen(scene.Area);
+            for (int d = 0; d < rows.Length; d++)
+            for (int w = 0; w < rows[d].Length; w++)
+            {
+                if (rows[d][w] != '.')
+                    data.HeightFieldOpen.Spans.Replace(w, d, new HeightSpanOpen(w, d, 0, 30) { RegionID = rows[d][w] - 'a' });
+            }
+
+            data.HeightFieldOpen.RegionCount = data.HeightFieldOpen.AllSpans().Max(s => s.RegionID) + 1;
+            foreach (var _ in new LinkNeighbours().Build(scene.Area, scene.Config, data)) { }
+        }
+
+        static void FilterNullBorders(TestScene scene)
+        {
+            TestScene.Set(scene.Config, "useOnlyNullSpans", true);
+            foreach (var _ in new FilterNullBorders().Build(scene.Area, scene.Config, scene.Data)) { }
+        }
+
+        [Fact]
+        public void EachHoleFloodedOutOfARegionGetsANewRegionCounted()
+        {
+            using var scene = new TestScene(default, new Vector3(3, 3, 3));
+            Field(scene, "aaaaaaaaaaaa", "aaaaaaaaaaaa", "aa..aaaaaaaa", "aa..aaaaaaaa", "aaaaaaaaaaaa", "aaaaaaaaaaaa",
+                "aaaaaaaaaaaa", "aaaaaaaa..aa", "aaaaaaaa..aa", "aaaaaaaaaaaa");
+
+            FilterNullBorders(scene);
+
+            var hf = scene.Data.HeightFieldOpen;
+            Assert.Equal(3, hf.RegionCount);
+            // Below the first hole, between the holes, and from the second hole on.
+            Assert.Equal(new[] { 1, 2, 0 }, new[] { hf[0, 0].RegionID, hf[0, 4].RegionID, hf[0, 9].RegionID });
+        }
+
+        [Fact]
+        public void AHoleCornerSpanJuttingIntoAnotherRegionJoinsIt()
+        {
+            using var scene = new TestScene(default, new Vector3(2, 3, 2));
+            Field(scene, "aaaaaaaa", "aaaaaaaa", "aa..abbb", "aa..bbbb", "aaaabbbb", "aaaabbbb");
+
+            FilterNullBorders(scene);
+
+            // The span beside the hole has b on two sides and one diagonal, and a on as many.
+            Assert.Equal(1, scene.Data.HeightFieldOpen[4, 2].RegionID);
+            Assert.Equal(0, scene.Data.HeightFieldOpen[4, 1].RegionID);
+        }
     }
 }
