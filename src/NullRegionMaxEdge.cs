@@ -52,7 +52,10 @@ namespace Base.Nav {
 							idx1SourceIdx + (numJaggies - idx0SourceIdx) :
 							idx1SourceIdx - idx0SourceIdx;
 
-						newSourceIdx = (idx0SourceIdx + (diff / 2)) % numJaggies;
+						// With no raw vertex between the two ends the edge is kept whole.
+						if (diff > 1) {
+							newSourceIdx = (idx0SourceIdx + (diff / 2)) % numJaggies;
+						}
 					}
 				}
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 
 using UnityEngine;
 using Xunit;
@@ -20,6 +21,19 @@ namespace Base.Nav.Tests
             // 100 m² less the 4 m² box, give or take a ring of cells around the box.
             Assert.InRange(scene.NavArea(AtFloor), 96f - 2.25f, 96f + 0.01f);
             Assert.Equal(0f, scene.NavArea(p => AtFloor(p) && TestScene.Inside(p, 4, 4, 6, 6)));
+        }
+
+        [Fact]
+        public void EdgesLongerThanAMaxEdgeUnderHalfACellAreKeptWhole()
+        {
+            using var scene = new TestScene(new Vector3(0, -0.5f, 0), new Vector3(40, 3, 40), 2.5f);
+            scene.AddFloor(40);
+            TestScene.Set(scene.Config, "maxEdgeLength", 1);
+
+            var bake = Task.Run(scene.Bake);
+
+            Assert.True(bake.Wait(System.TimeSpan.FromSeconds(20)), "the edges are split forever");
+            Assert.Equal(1600f, scene.NavArea(p => true), 3);
         }
 
         [Fact]
