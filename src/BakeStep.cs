@@ -55,19 +55,20 @@ namespace Base.Nav
 
             foreach (var status in Self(area, config, data))
             {
-                // A failing status is yielded twice, and enumeration continues, so a later success
-                // overwrites Error with Ok.
+                // A failing status marks the step Error, which stays when enumeration continues.
                 if (status.result != 0)
                 {
                     Info.Status = Step.Error;
-                    yield return status;
                 }
 
                 yield return status;
             }
 
             timer.Stop();
-            Info.Status = Step.Ok;
+            if (Info.Status != Step.Error)
+            {
+                Info.Status = Step.Ok;
+            }
         }
 
         protected abstract IEnumerable<BakeProcessStatus> Self(BakeArea area, BakeConfig config,

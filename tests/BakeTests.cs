@@ -41,7 +41,8 @@ namespace Base.Nav.Tests
         {
             using var scene = new TestScene(new Vector3(0, -0.5f, 0), new Vector3(10, 4.5f, 10), 0.5f);
             scene.AddFloor(10);
-            scene.AddBox(new Vector3(6.74f, 0, 8.12f), new Vector3(8.62f, 1.32f, 9.45f));
+            // A post near the corner leaves a hole in region 0, which then has two contours.
+            scene.AddBox(new Vector3(8.55f, 0, 0.84f), new Vector3(9.17f, 1.32f, 1.9f));
 
             string log = scene.Bake();
 
@@ -50,6 +51,14 @@ namespace Base.Nav.Tests
             Assert.Equal(Step.Error, contours.Children.Single(s => s.Name == "ProcessBorderSpans").Status);
             Assert.All(scene.Baker.StepInfos.SkipWhile(s => s != contours).Skip(1), s => Assert.Equal(0, s.Status));
             Assert.Null(scene.Data.PolyField);
+
+            // A caller that runs on past the failure gets it once, and the stage stays failed.
+            var steps = new BakeSteps(new HeightFieldSolidBuilder(), new HeightFieldOpenBuilder(), new RegionBuilder(), new ContourBuilder());
+            scene.Data.Clear();
+            scene.Data.Geometry = scene.Geometry;
+            var statuses = new BakeProcessRunner().ProcessArea(steps, scene.Area, scene.Config, scene.Data).ToList();
+            Assert.Single(statuses, s => s.result != 0);
+            Assert.Equal(Step.Error, steps.Last().Info.Status);
         }
     }
 }
