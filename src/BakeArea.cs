@@ -105,9 +105,7 @@ namespace Base.Nav
                     Vector3 offset = Vector3.forward * Mathf.Lerp(min.z, max.z, tz);
                     Gizmos.DrawLine(left + offset, right + offset);
                     lines++;
-                    // The line counter goes up by two per depth line here, so the limit is hit
-                    // sooner on this axis.
-                    if (++lines > 10000f) return;
+                    if (lines > 10000f) return;
                 }
             }
         }

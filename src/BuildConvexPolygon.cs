@@ -37,8 +37,8 @@ namespace Base.Nav {
                 int vertCount = contours[i].vertCount;
                 sourceVertCount += vertCount;
                 // A contour of n vertices yields at most n - 2 triangles, so this bounds the
-                // polygon count before any merging.
-                maxPossiblePolygons += vertCount - 2;
+                // polygon count before any merging; one with fewer than three yields none.
+                maxPossiblePolygons += NavUtils.Max(vertCount - 2, 0);
                 maxVertsPerContour = NavUtils.Max(maxVertsPerContour, vertCount);
             }
 

@@ -81,7 +81,8 @@ namespace Base.Nav {
 
         private static void DrawArray(Vector3[] array, Color c, float offset = 0f) {
             Gizmos.color = c;
-            for (int i = 0, j = array.Length - 1; i < array.Length; i++) {
+            // The first edge closes to the last vertex that is set.
+            for (int i = 0, j = System.Array.FindLastIndex(array, v => v.sqrMagnitude != 0); i < array.Length; i++) {
                 // A zero vector means an empty slot, so a real vertex at the world origin would
                 // also be skipped.
                 if (array[i].sqrMagnitude != 0) {

@@ -80,10 +80,10 @@ namespace Base.Nav
             
             // The loop variables shadow the w and d fields, so inside the loops w and d are the
             // column being drawn, not the chosen centre.
-            for (int d = minDepth; d < maxDepth; d++)
+            for (int d = minDepth; d <= maxDepth; d++)
             {
                 if (d >= parent.Spans.DepthCount) break;
-                for (int w = minWidth; w < maxWidth; w++)
+                for (int w = minWidth; w <= maxWidth; w++)
                 {
                     if (w >= parent.Spans.WidthCount) break;
                     DrawColumn(parent, w, d);

@@ -44,9 +44,10 @@ namespace Base.Nav
 
         private void OnValidate()
         {
-            if (data && data.HeightFieldSolid != null && data.HeightFieldOpen != null)
+            if (data && data.HeightFieldSolid != null && data.HeightFieldOpen != null && data.HeightFieldOpen.RegionCount > 0)
             {
-                // Keeps offset on a valid region ID. count may run up to 20 past the region count.
+                // Keeps offset on a valid region ID once regions are built. count may run up to 20
+                // past the region count.
                 offset = NavUtils.Min(offset, data.HeightFieldOpen.RegionCount - 1);
                 count = NavUtils.Min(count, data.HeightFieldOpen.RegionCount + 20);
             }
