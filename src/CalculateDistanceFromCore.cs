@@ -8,7 +8,7 @@ namespace Base.Nav
     public class CalculateDistanceFromCore : BakeStep
     {
         /// <summary>
-        /// Iterates until no span raises its stored core distance, then leaves DistanceToRegionCore
+        /// Iterates until no span lowers its stored core distance, then leaves DistanceToRegionCore
         /// as the stored value divided by five.
         /// </summary>
         protected override IEnumerable<BakeProcessStatus> Self(BakeArea area, BakeConfig config, BakeData data)
