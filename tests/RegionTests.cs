@@ -43,7 +43,7 @@ namespace Base.Nav.Tests
                 Assert.Equal((15 * System.Math.Min(dx, dz) + 10 * System.Math.Abs(dx - dz)) / 5, span.DistanceToRegionCore);
             }
         }
-    
+
         /// <summary>
         /// Open spans 3 m high on a flat floor, one per letter of the rows (a is region 0, b is 1,
         /// '.' is no span), linked as the bake links them; row index is depth, column is width.
