@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using static UnityEngine.Rendering.MeshUpdateFlags;
 
 namespace Base.Nav {
     public class MeshExporter : BakeStep {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Profiling;
-using UnityEngine.Rendering;
 
 namespace Base.Nav {
     public class PolyMeshBuilder : BakeStepContainer {

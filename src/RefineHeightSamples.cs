@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.IO.Compression;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 namespace Base.Nav {
     public class RefineHeightSamples : BakeStep {
