@@ -12,17 +12,17 @@ namespace Base.Nav
         {
             HeightFieldOpen target = data.HeightFieldOpen;
 
-            for (int widthIdx = 0; widthIdx < target.Spans.DepthCount; widthIdx++)
+            for (int depthIdx = 0; depthIdx < target.Spans.DepthCount; depthIdx++)
             {
-                for (int depthIdx = 0; depthIdx < target.Spans.WidthCount; depthIdx++)
+                for (int widthIdx = 0; widthIdx < target.Spans.WidthCount; widthIdx++)
                 {
-                    for (HeightSpanOpen span = target.Spans[depthIdx, widthIdx]; span; span = span.Next)
+                    for (HeightSpanOpen span = target.Spans[widthIdx, depthIdx]; span; span = span.Next)
                     {
                         for (int dir = 0; dir < 4; dir++)
                         {
                             GetNeighbourOffset(dir, out var dW, out var dD);
-                            var nW = depthIdx + dW;
-                            var nD = widthIdx + dD;
+                            var nW = widthIdx + dW;
+                            var nD = depthIdx + dD;
 
                             // Columns at the grid edge have neighbours outside the grid, so access
                             // goes through GetSafely.

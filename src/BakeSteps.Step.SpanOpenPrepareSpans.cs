@@ -11,14 +11,14 @@ namespace Base.Nav
         protected override IEnumerable<BakeProcessStatus> Self(BakeArea area, BakeConfig config, BakeData data)
         {
             HeightFieldOpen target = data.HeightFieldOpen;
-            for (int widthIdx = 0; widthIdx < area.DepthCount; widthIdx++)
+            for (int depthIdx = 0; depthIdx < area.DepthCount; depthIdx++)
             {
-                for (int depthIdx = 0; depthIdx < area.WidthCount; depthIdx++)
+                for (int widthIdx = 0; widthIdx < area.WidthCount; widthIdx++)
                 {
                     HeightSpanOpen first = null;
                     HeightSpanOpen prev = null;
 
-                    for (HeightSpanSolid span = data.HeightFieldSolid[depthIdx, widthIdx]; span; span = span.Next)
+                    for (HeightSpanSolid span = data.HeightFieldSolid[widthIdx, depthIdx]; span; span = span.Next)
                     {
                         // HasFlag passes only when every bit of OpenFieldFlags is set.
                         if (!span.Flags.HasFlag(config.OpenFieldFlags))
@@ -31,7 +31,7 @@ namespace Base.Nav
                         // height cells gives a height of 54.
                         var ceiling = span.Next?.Min ?? area.HeightCount;
 
-                        var a = new HeightSpanOpen(depthIdx, widthIdx, floor, ceiling - floor);
+                        var a = new HeightSpanOpen(widthIdx, depthIdx, floor, ceiling - floor);
 
                         if (!first)
                         {
@@ -49,7 +49,7 @@ namespace Base.Nav
                     // Columns with no passing span are left as they were.
                     if (first)
                     {
-                        target.Spans.Replace(depthIdx, widthIdx, first);
+                        target.Spans.Replace(widthIdx, depthIdx, first);
                     }
                 }
             }
