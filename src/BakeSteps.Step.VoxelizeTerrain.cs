@@ -24,12 +24,12 @@ namespace Base.Nav
                 {
                     // Both factors run from 0 to 1, so the first and last cells land on the area's
                     // edges.
-                    var heightFactor = Mathf.InverseLerp(0, area.DepthCount - 1, depthIdx);
+                    var depthFactor = Mathf.InverseLerp(0, area.DepthCount - 1, depthIdx);
                     var widthFactor = Mathf.InverseLerp(0, area.WidthCount - 1, widthIdx);
 
                     var worldPos = area.Size;
                     worldPos.x *= widthFactor;
-                    worldPos.z *= heightFactor;
+                    worldPos.z *= depthFactor;
                     worldPos.y = 0;
                     worldPos += area.Origin;
 
@@ -41,10 +41,7 @@ namespace Base.Nav
                     // A sample halfway up an area with 64 height cells gives cell 32.
                     var height = Mathf.RoundToInt(heightFactorOfSample * area.HeightCount);
                     // A min of -1 puts the bottom of the terrain column below cell 0.
-                    var span =
-                        new HeightSpanSolid(-1, height, SpanFlags.Walkable)
-                        {
-                        };
+                    var span = new HeightSpanSolid(-1, height, SpanFlags.Walkable);
                     data.HeightFieldSolid.Add(widthIdx, depthIdx, span);
                 }
             }

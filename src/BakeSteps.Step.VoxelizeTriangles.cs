@@ -38,7 +38,7 @@ namespace Base.Nav
             PositionToId(area, triangleBounds.min, out int bminW, out int bminH, out int bminD);
             PositionToId(area, triangleBounds.max, out int bmaxW, out int bmaxH, out int bmaxD);
             // Height of the area, used as the upper clamp for span heights.
-            float startY = area.Bounds.max.y - area.Bounds.min.y;
+            float areaHeight = area.Bounds.max.y - area.Bounds.min.y;
             float spanFactor = 1.0f / area.CellHeight;
             data.Geometry.GetTriangle(triangleID, out var vert0, out var vert1, out var vert2);
 
@@ -52,7 +52,7 @@ namespace Base.Nav
                 int numVertsIn = 3;
                 float depthPos = area.Bounds.min.z + d * area.CellSize;
                 // Keeps the part with z >= depthPos, then the part with z <= depthPos + CellSize.
-                numVertsIn = ClipPoly(vertsIn, numVertsIn, tempVerts, 0, 1, (-depthPos));
+                numVertsIn = ClipPoly(vertsIn, numVertsIn, tempVerts, 0, 1, -depthPos);
                 if (numVertsIn < 3)
                 {
                     continue;
@@ -66,11 +66,10 @@ namespace Base.Nav
 
                 for (int w = bminW; w <= bmaxW; w++)
                 {
-                    int numVertsInB = numVertsIn;
                     float widthPos = area.Bounds.min.x + w * area.CellSize;
                     // The same clipping is done on x. tempVertsB holds the row and is not written
                     // here, so every cell in the row starts from it.
-                    numVertsInB = ClipPoly(tempVertsB, numVertsInB, tempVerts, 1, 0, (-widthPos));
+                    int numVertsInB = ClipPoly(tempVertsB, numVertsIn, tempVerts, 1, 0, -widthPos);
                     if (numVertsInB < 3)
                     {
                         continue;
@@ -96,7 +95,7 @@ namespace Base.Nav
                     y1 -= area.Bounds.min.y;
                     // Pieces wholly below or above the area are skipped, and pieces partly outside
                     // it are clamped.
-                    if (y1 < 0 || y0 > startY)
+                    if (y1 < 0 || y0 > areaHeight)
                     {
                         continue;
                     }
@@ -106,9 +105,9 @@ namespace Base.Nav
                         y0 = 0;
                     }
 
-                    if (y1 > startY)
+                    if (y1 > areaHeight)
                     {
-                        y1 = startY;
+                        y1 = areaHeight;
                     }
 
                     // Floor and ceiling widen the range to whole cells: 0.7 to 1.2 with 0.5-high
