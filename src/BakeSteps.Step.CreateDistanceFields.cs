@@ -21,7 +21,6 @@ namespace Base.Nav
                 .ToDictionary(s => s.Key, x => -1));
 
             bool iterate = false;
-            var iterations = 0;
             do
             {
                 Parallel.ForEach(cache.Keys, (span, state) =>
@@ -85,8 +84,6 @@ namespace Base.Nav
                         iterate = true;
                     }
                 });
-
-                iterations++;
             } while (iterate);
 
             Parallel.ForEach(cache.Keys, (span) =>

@@ -26,8 +26,6 @@ namespace Base.Nav
                     region.core.DistanceToRegionCore = distMap[region.core] = 0;
             }
 
-            bool iterate = false;
-            int k = 0;
             int count;
             do
             {
@@ -76,14 +74,10 @@ namespace Base.Nav
                     }
                 }
 
-                iterate = false;
                 Parallel.ForEach(distMap.Keys, (span, state) =>
                 {
                     span.DistanceToRegionCore = distMap[span];
-                    if(span.RegionID != -1 && span.DistanceToRegionCore < 0)
-                        iterate = true;
                 });
-                k++;
             } while (count > 0);
 
             // Example: a stored 30 becomes 6 after the division by five.

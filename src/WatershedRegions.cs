@@ -15,13 +15,13 @@ namespace Base.Nav
             var hf = data.HeightFieldOpen;
             var regions = new List<Region>();
 
-            int localMin = int.MaxValue;
-            int localMax = int.MinValue;
+            int minDistance = int.MaxValue;
+            int maxDistance = int.MinValue;
             foreach(var cell in hf.AllSpans())
             {
                 cell.RegionID = -1;
-                localMax = NavUtils.Max(localMax, cell.DistanceToBorder);
-                localMin = NavUtils.Min(localMin, cell.DistanceToBorder);
+                maxDistance = NavUtils.Max(maxDistance, cell.DistanceToBorder);
+                minDistance = NavUtils.Min(minDistance, cell.DistanceToBorder);
             }
 
             for(int z = 0; z < area.DepthCount; z++)
@@ -31,7 +31,7 @@ namespace Base.Nav
                     for(HeightSpanOpen cell = hf[x, z]; cell; cell = cell.Next)
                     {
                         // Spans at the global minimum distance never seed a region.
-                        if(cell.DistanceToBorder <= localMin)
+                        if(cell.DistanceToBorder <= minDistance)
                             continue;
 
                         if(!IsLocalMax(cell))
@@ -48,10 +48,9 @@ namespace Base.Nav
 
             // Each flood grows a region by one ring, so at each level all regions are flooded again
             // until none grows; a region then holds every span it reaches at or above the level.
-            int h = localMax;
-            int it = 1;
+            int h = maxDistance;
             var processed = new HashSet<HeightSpanOpen>();
-            for(; h >= localMin; h--)
+            for(; h >= minDistance; h--)
             {
                 bool grown;
                 do
@@ -63,7 +62,6 @@ namespace Base.Nav
                         grown |= FloodNeighbours(regions[i], h, processed);
                     }
                 } while(grown);
-                it++;
             }
 
             data.Regions.AddRange(regions);
@@ -157,7 +155,6 @@ namespace Base.Nav
 
         private void MergeNeighbouringMaxima(List<Region> regions)
         {
-            int mergeCount = 0;
             for(int i = 0; i < regions.Count; i++)
             {
                 var current = regions[i];
@@ -194,7 +191,6 @@ namespace Base.Nav
                             foreach(var spanto in migratingRegion.spans)
                                 spanto.RegionID = targetRegionID;
                             targetRegion.spans.AddRange(migratingRegion.spans);
-                            mergeCount += migratingRegion.spans.Count;
                             migratingRegion.spans.Clear();
 
                             regions[i] = current = targetRegion;
