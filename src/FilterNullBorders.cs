@@ -17,7 +17,7 @@ namespace Base.Nav
             int regionID = hf.RegionCount;
             var cacheSpans = new Stack<HeightSpanOpen>();
             var cacheDist = new Stack<int>();
-            var mwNeighbourRegions = new int[8];
+            var neighbourRegions = new int[8];
 
             foreach(var span in hf.AllSpans())
             {
@@ -48,7 +48,7 @@ namespace Base.Nav
                 else
                     continue;
 
-                bool canRemove = ProcessNullRegion(startSpan, startDir, mwNeighbourRegions);
+                bool canRemove = ProcessNullRegion(startSpan, startDir, neighbourRegions);
                 if(!canRemove)
                     continue;
 
@@ -66,8 +66,7 @@ namespace Base.Nav
 
         private void PartialFloodRegion(HeightSpanOpen startSpan, int dir, int newRegionID, Stack<HeightSpanOpen> cacheSpans, Stack<int> cacheDist)
         {
-            // tx is the direction opposite dir.
-            int tx = (dir + 2) & 3;
+            int oppositeDir = (dir + 2) & 3;
 
             int oldID = startSpan.RegionID;
             startSpan.RegionID = newRegionID;
@@ -97,7 +96,7 @@ namespace Base.Nav
                         continue;
                     else if(i == dir)
                         nextD--;
-                    else if(i == tx)
+                    else if(i == oppositeDir)
                         nextD++;
 
                    
@@ -114,7 +113,7 @@ namespace Base.Nav
         /// blocked side and counter-clockwise after a step, until it comes back to the start span
         /// and direction.
         /// </summary>
-        private bool ProcessNullRegion(HeightSpanOpen startSpan, int startDir, int[] cacheNeighbours)
+        private bool ProcessNullRegion(HeightSpanOpen startSpan, int startDir, int[] neighbourRegions)
         {
             int invalidRegion = startSpan.RegionID;
             var refSpan = startSpan;
@@ -163,7 +162,7 @@ namespace Base.Nav
                     {
                         numBorderSpans++;
                         numCornerInARow = 0;
-                        if(ProcessOuterCorner(refSpan, dir, cacheNeighbours))
+                        if(ProcessOuterCorner(refSpan, dir, neighbourRegions))
                             nullShouldCancel = false;
                     }
                     dir = (dir + 1) & 3;
@@ -197,7 +196,7 @@ namespace Base.Nav
         /// the region of the side neighbour; returns true when that corner means the null area must
         /// not be removed.
         /// </summary>
-        private bool ProcessOuterCorner(HeightSpanOpen refSpan, int dir, int[] cacheNeighbours)
+        private bool ProcessOuterCorner(HeightSpanOpen refSpan, int dir, int[] neighbourRegions)
         {
             bool result = false;
             // This reads the neighbours without a null check, so the side and diagonal spans must
@@ -239,10 +238,10 @@ namespace Base.Nav
                 int clockWise = (dir + 1) & 3;
                 int commonClockWise = (dir + 2) & 3;
                 int commonCounterClockWise = (dir + 3) & 3;
-                var selectedRegionID = SelectedRegionID(cornerSpan, clockWise, commonClockWise, cacheNeighbours);
+                var selectedRegionID = SelectedRegionID(cornerSpan, clockWise, commonClockWise, neighbourRegions);
                 if(selectedRegionID == cornerSpan.RegionID)
                 {
-                    selectedRegionID = SelectedRegionID(refSpan, dir, commonCounterClockWise, cacheNeighbours);
+                    selectedRegionID = SelectedRegionID(refSpan, dir, commonCounterClockWise, neighbourRegions);
                     if (selectedRegionID != refSpan.RegionID)
                     {
                         refSpan.RegionID = selectedRegionID;
@@ -268,30 +267,30 @@ namespace Base.Nav
         /// the border and the corner and outnumbers or ties the span's own region; otherwise it
         /// keeps the span's region.
         /// </summary>
-        private int SelectedRegionID(HeightSpanOpen refSpan, int borderDirection, int cornerDirection, int[] mwNeighbourRegions)
+        private int SelectedRegionID(HeightSpanOpen refSpan, int borderDirection, int cornerDirection, int[] neighbourRegions)
         {
-            refSpan.GetDetailedRegionMap(mwNeighbourRegions, 0);
-            int currentRegion = mwNeighbourRegions[(borderDirection + 2) & 3];
+            refSpan.GetDetailedRegionMap(neighbourRegions, 0);
+            int currentRegion = neighbourRegions[(borderDirection + 2) & 3];
 
             if(currentRegion == refSpan.RegionID || currentRegion == -1)
                 return refSpan.RegionID;
             int r = currentRegion;
 
-            currentRegion = mwNeighbourRegions[(cornerDirection + 2) & 3];
+            currentRegion = neighbourRegions[(cornerDirection + 2) & 3];
             if(currentRegion == refSpan.RegionID || currentRegion == -1)
                 return refSpan.RegionID;
 
-            int with1 = 0;
-            int with2 = 0;
+            int numOwnRegion = 0;
+            int numOtherRegion = 0;
             for(int i = 0; i < 8; i++)
             {
-                if(mwNeighbourRegions[i] == refSpan.RegionID)
-                    with1++;
-                else if(mwNeighbourRegions[i] == r)
-                    with2++;
+                if(neighbourRegions[i] == refSpan.RegionID)
+                    numOwnRegion++;
+                else if(neighbourRegions[i] == r)
+                    numOtherRegion++;
             }
 
-            if(with2 >= with1)
+            if(numOtherRegion >= numOwnRegion)
                 return r;
 
             return refSpan.RegionID;

@@ -129,25 +129,25 @@ namespace Base.Nav
 
             // Gives each surviving ID a new number from 0 in list order; regions that share an ID
             // get the same new number.
-            int idRanging = -1;
+            int packedID = -1;
             foreach(var r in regions)
             {
                 if(!r.remap)
                     continue;
 
-                idRanging++;
+                packedID++;
                 int newID = r.ID;
                 foreach(var r2 in regions)
                 {
                     if(r2.ID != newID)
                         continue;
 
-                    r2.ID = idRanging;
+                    r2.ID = packedID;
                     r2.remap = false;
                 }
             }
 
-            hf.RegionCount = idRanging + 1;
+            hf.RegionCount = packedID + 1;
 
             foreach(var span in hf.AllSpans())
             {
