@@ -35,14 +35,7 @@ namespace Base.Nav {
 			List<int> rawVerts = new List<int>();
 			List<int> resultVerts = new List<int>();
 
-			int widthCount = area.WidthCount;
-			int depthCount = area.DepthCount;
-
-			int contourIdx = 0;
-
 			foreach (HeightSpanOpen span in heightFieldOpen.AllSpans()) {
-				contourIdx++;
-
 				// Spans outside any region or with no open border edge start no contour.
 				if (span.RegionID == -1 || span.Flags == 0) {
 					continue;
@@ -173,7 +166,7 @@ namespace Base.Nav {
 
 					// Clearing the bit marks this edge as consumed, so the outer span loop skips
 					// it later.
-					span.Flags = (byte)(span.Flags & ~(1 << dir));
+					span.Flags = span.Flags & ~(1 << dir);
 
 					// After an edge is added the walk turns clockwise along the same span; after a
 					// step to a neighbour it turns counter-clockwise, keeping the border on one
@@ -210,17 +203,16 @@ namespace Base.Nav {
 
 		void GenerateSimplifiedContour(BakeArea area, BakeConfig config, int regionID, List<int> sourceVerts, List<int> outVerts) {
 			// simplify
-			bool hasConnections = true;
-			// The flag is true only when every raw vertex borders no region; the name is inverted
-			// relative to its meaning.
+			// True only when every raw vertex borders no region.
+			bool hasNoConnections = true;
 			for (int i = 0 ; i < sourceVerts.Count ; i += 4) {
 				if (sourceVerts[i + 3] != -1) {
-					hasConnections = false;
+					hasNoConnections = false;
 					break;
 				}
 			}
 
-			if (hasConnections) {
+			if (hasNoConnections) {
 				CreateContourNoConnections(sourceVerts, outVerts);
 			} else {
 				int numJaggies = sourceVerts.Count / 4;
@@ -251,12 +243,12 @@ namespace Base.Nav {
 				int jaggies = sourceVerts.Count / 4;
 
 				// find source vertex furthest from the segment between the first two vertices
-				int lowerLeftIndex = -1;
-				float lowerLeftDistance = 0;
+				int farthestIndex = -1;
+				float farthestDistance = 0;
 
 				// At least two vertices (8 ints) are needed to build the segment below.
 				if (outVerts.Count < 7) {
-					Debug.LogWarningFormat(string.Format("Invalid vert count ({0} total), skipping region {1}", outVerts.Count, regionID));
+					Debug.LogWarningFormat("Invalid vert count ({0} total), skipping region {1}", outVerts.Count, regionID);
 					return;
 				}
 
@@ -271,15 +263,15 @@ namespace Base.Nav {
 					int z3 = sourceVerts[i * 4 + 2];
 
 					float dist = NavUtils.PointSegmentDistanceSq(x3, z3, x0, z0, x1, z1);
-					if (dist > lowerLeftDistance) {
-						lowerLeftDistance = dist;
-						lowerLeftIndex = i;
+					if (dist > farthestDistance) {
+						farthestDistance = dist;
+						farthestIndex = i;
 					}
 				}
 
 				// The farthest raw vertex is inserted at the position that keeps raw indices in
 				// ascending order around the contour.
-				if (lowerLeftIndex < outVerts[0 * 4 + 3]) {
+				if (farthestIndex < outVerts[0 * 4 + 3]) {
 					outVerts.Add(x1);
 					outVerts.Add(outVerts[1 * 4 + 1]);
 					outVerts.Add(z1);
@@ -290,25 +282,25 @@ namespace Base.Nav {
 					outVerts[1 * 4 + 2] = z0;
 					outVerts[1 * 4 + 3] = outVerts[0 * 4 + 3];
 
-					outVerts[0 * 4 + 0] = sourceVerts[lowerLeftIndex * 4 + 0];
-					outVerts[0 * 4 + 1] = sourceVerts[lowerLeftIndex * 4 + 1];
-					outVerts[0 * 4 + 2] = sourceVerts[lowerLeftIndex * 4 + 2];
-					outVerts[0 * 4 + 3] = lowerLeftIndex;
-				} else if (lowerLeftIndex < outVerts[1 * 4 + 3]) {
+					outVerts[0 * 4 + 0] = sourceVerts[farthestIndex * 4 + 0];
+					outVerts[0 * 4 + 1] = sourceVerts[farthestIndex * 4 + 1];
+					outVerts[0 * 4 + 2] = sourceVerts[farthestIndex * 4 + 2];
+					outVerts[0 * 4 + 3] = farthestIndex;
+				} else if (farthestIndex < outVerts[1 * 4 + 3]) {
 					outVerts.Add(x1);
 					outVerts.Add(outVerts[1 * 4 + 1]);
 					outVerts.Add(z1);
 					outVerts.Add(outVerts[1 * 4 + 3]);
 
-					outVerts[1 * 4 + 0] = sourceVerts[lowerLeftIndex * 4 + 0];
-					outVerts[1 * 4 + 1] = sourceVerts[lowerLeftIndex * 4 + 1];
-					outVerts[1 * 4 + 2] = sourceVerts[lowerLeftIndex * 4 + 2];
-					outVerts[1 * 4 + 3] = lowerLeftIndex;
+					outVerts[1 * 4 + 0] = sourceVerts[farthestIndex * 4 + 0];
+					outVerts[1 * 4 + 1] = sourceVerts[farthestIndex * 4 + 1];
+					outVerts[1 * 4 + 2] = sourceVerts[farthestIndex * 4 + 2];
+					outVerts[1 * 4 + 3] = farthestIndex;
 				} else {
-					outVerts.Add(sourceVerts[lowerLeftIndex * 4 + 0]);
-					outVerts.Add(sourceVerts[lowerLeftIndex * 4 + 1]);
-					outVerts.Add(sourceVerts[lowerLeftIndex * 4 + 2]);
-					outVerts.Add(lowerLeftIndex);
+					outVerts.Add(sourceVerts[farthestIndex * 4 + 0]);
+					outVerts.Add(sourceVerts[farthestIndex * 4 + 1]);
+					outVerts.Add(sourceVerts[farthestIndex * 4 + 2]);
+					outVerts.Add(farthestIndex);
 				}
 			}
 
@@ -492,29 +484,29 @@ namespace Base.Nav {
 		int GetCornerHeight(HeightSpanOpen span, int dir) {
 			int height = span.Floor;
 
-			HeightSpanOpen span0 = null;
+			HeightSpanOpen diagonal = null;
 
-			int dir0 = (dir + 1) & 3;
+			int clockwiseDir = (dir + 1) & 3;
 
-			HeightSpanOpen sp0 = span.GetNeighbour(dir);
+			HeightSpanOpen side = span.GetNeighbour(dir);
 
-			if (sp0) {
-				height = NavUtils.Max(height, sp0.Floor);
+			if (side) {
+				height = NavUtils.Max(height, side.Floor);
 
-				span0 = sp0.GetNeighbour(dir0);
+				diagonal = side.GetNeighbour(clockwiseDir);
 			}
 
-			sp0 = span.GetNeighbour(dir0);
-			if (sp0) {
-				height = NavUtils.Max(height, sp0.Floor);
+			side = span.GetNeighbour(clockwiseDir);
+			if (side) {
+				height = NavUtils.Max(height, side.Floor);
 
-				if (!span0) {
-					span0 = sp0.GetNeighbour(dir);
+				if (!diagonal) {
+					diagonal = side.GetNeighbour(dir);
 				}
 			}
 
-			if (span0) {
-				height = NavUtils.Max(height, span0.Floor);
+			if (diagonal) {
+				height = NavUtils.Max(height, diagonal.Floor);
 			}
 
 			return height;
