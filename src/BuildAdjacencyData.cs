@@ -38,19 +38,19 @@ namespace Base.Nav {
 						break;
 					}
 
-					int neighbourEdgeIdx;
+					int nextVertIdx;
 
 					if (edgeIdx + 1 >= polyField.MaxVertsPerPoly || polyField.polys[p0 + edgeIdx + 1] == -1) {
-						neighbourEdgeIdx = polyField.polys[p0]; // wrap around
+						nextVertIdx = polyField.polys[p0]; // wrap around
 					} else {
-						neighbourEdgeIdx = polyField.polys[p0 + edgeIdx + 1];
+						nextVertIdx = polyField.polys[p0 + edgeIdx + 1];
 					}
 
 					// Each edge is stored once, by the polygon that sees it with ascending
 					// vertices, and linked into a list per lower vertex.
-					if (v < neighbourEdgeIdx) {
+					if (v < nextVertIdx) {
 						edges[edgeCount * 6 + 0] = v;
-						edges[edgeCount * 6 + 1] = neighbourEdgeIdx;
+						edges[edgeCount * 6 + 1] = nextVertIdx;
 						edges[edgeCount * 6 + 2] = polyIdx;
 						edges[edgeCount * 6 + 3] = edgeIdx;
 						edges[edgeCount * 6 + 4] = -1;
@@ -74,31 +74,31 @@ namespace Base.Nav {
 						break;
 					}
 
-					int neighbourEdgeIdx;
+					int nextVertIdx;
 
 					if (j + 1 >= polyField.MaxVertsPerPoly || polyField.polys[poly0Offset + j + 1] == -1) {
-						neighbourEdgeIdx = polyField.polys[poly0Offset]; // wrap around
+						nextVertIdx = polyField.polys[poly0Offset]; // wrap around
 					} else {
-						neighbourEdgeIdx = polyField.polys[poly0Offset + j + 1];
+						nextVertIdx = polyField.polys[poly0Offset + j + 1];
 					}
 
 					// Only the reversed direction can match a stored edge, so each shared edge is
 					// matched from the second polygon.
-					if (vertexIdx <= neighbourEdgeIdx) {
+					if (vertexIdx <= nextVertIdx) {
 						continue;
 					}
 
-					int bestEdgeIdx = firstEdge[neighbourEdgeIdx];
+					int edgeIdx = firstEdge[nextVertIdx];
 
-					while (bestEdgeIdx != -1) {
+					while (edgeIdx != -1) {
 						// found existing edge. assign neighbours
-						if (edges[bestEdgeIdx * 6 + 1] == vertexIdx) {
-							edges[bestEdgeIdx * 6 + 4] = i;
-							edges[bestEdgeIdx * 6 + 5] = j;
+						if (edges[edgeIdx * 6 + 1] == vertexIdx) {
+							edges[edgeIdx * 6 + 4] = i;
+							edges[edgeIdx * 6 + 5] = j;
 							break;
 						}
 
-						bestEdgeIdx = nextEdge[bestEdgeIdx];
+						edgeIdx = nextEdge[edgeIdx];
 					}
 				}
 			}

@@ -109,7 +109,7 @@ namespace Base.Nav {
                     // (x, y, z).
                     int rawVertArrayIdx = i * 4;
 
-                    var rawVertTuple = CreateHash(
+                    var rawVertTuple = CreateKey(
                         contour.verts[rawVertArrayIdx + 0],
                         contour.verts[rawVertArrayIdx + 1],
                         contour.verts[rawVertArrayIdx + 2]
@@ -217,9 +217,9 @@ namespace Base.Nav {
                     Array.Copy(flatMergedPolygons, j * config.MaxVertPerPoly, polygonsFlatArray, totalPolygonsCount * config.MaxVertPerPoly, config.MaxVertPerPoly);
 
                     //Need to add offset if that is the case
-                    int regionIdV = data.RegionsToProcess.Count > 0 ? data.RegionsToProcess.IndexOf(contour.RegionID) : contour.RegionID;
+                    int polyRegionID = data.RegionsToProcess.Count > 0 ? data.RegionsToProcess.IndexOf(contour.RegionID) : contour.RegionID;
 
-                    regionsFlatArray[totalPolygonsCount] = regionIdV;
+                    regionsFlatArray[totalPolygonsCount] = polyRegionID;
                     totalPolygonsCount++;
                 }
             }
@@ -390,15 +390,15 @@ namespace Base.Nav {
 
                 //If this check fails, means something is wrong and an ear was not found
                 if (minIdx == UNDEFINED) {
-                    Vector3Int[] badTriEvents = inoutIndices.Select(i => (int)i).Select(i => new Vector3Int(verts[4 * i], verts[4 * i + 1], verts[4 * i + 2])).ToArray();
+                    Vector3Int[] remainingVerts = inoutIndices.Select(i => (int)i).Select(i => new Vector3Int(verts[4 * i], verts[4 * i + 1], verts[4 * i + 2])).ToArray();
 
                     if (data.FailedTriangulations.TryGetValue(regionID, out var items)) {
                         int prevItemsCount = items.Length;
-                        Array.Resize(ref items, prevItemsCount + badTriEvents.Length);
-                        Array.Copy(badTriEvents, 0, items, prevItemsCount, badTriEvents.Length);
+                        Array.Resize(ref items, prevItemsCount + remainingVerts.Length);
+                        Array.Copy(remainingVerts, 0, items, prevItemsCount, remainingVerts.Length);
                         data.FailedTriangulations[regionID] = items;
                     } else {
-                        data.FailedTriangulations.Add(regionID, badTriEvents);
+                        data.FailedTriangulations.Add(regionID, remainingVerts);
                     }
 
                     return -(outTriangles.Count / 3); //negative returns signal a failed triangulation
@@ -450,7 +450,7 @@ namespace Base.Nav {
         /// edge.
         /// </summary>
         private bool IsValidPartition(int indexA, int indexB, int[] verts, List<uint> indices) {
-            return LiesWithinInternalAngle(indexA, indexB, verts, indices) && !HasIllegalEdgeIntersetion(indexA, indexB, verts, indices);
+            return LiesWithinInternalAngle(indexA, indexB, verts, indices) && !HasIllegalEdgeIntersection(indexA, indexB, verts, indices);
         }
 
         private bool LiesWithinInternalAngle(int indexA, int indexB, int[] verts, List<uint> indices) {
@@ -480,7 +480,7 @@ namespace Base.Nav {
             return result;
         }
 
-        private bool HasIllegalEdgeIntersetion(int indexA, int indexB, int[] verts, List<uint> indices) {
+        private bool HasIllegalEdgeIntersection(int indexA, int indexB, int[] verts, List<uint> indices) {
             uint vertIdxA = (indices[indexA] & DEFLAG) * 4;
             uint vertIdxB = (indices[indexB] & DEFLAG) * 4;
 
@@ -566,7 +566,7 @@ namespace Base.Nav {
         /// The coordinate tuple is the dictionary key, so only exactly equal coordinates are
         /// shared.
         /// </summary>
-        private (int, int, int) CreateHash(int x, int y, int z) {
+        private (int, int, int) CreateKey(int x, int y, int z) {
             return (x, y, z);
         }
     } //Build convex polygon

@@ -34,13 +34,13 @@ namespace Base.Nav {
             for (int i = 0; i < field.PolyCount; i++) {
                 // The stride is twice the vertex limit because each polygon record also holds
                 // neighbour slots.
-                int apidx = 2 * maxVertsPerPoly * i;
-                int apidx1 = field.polys[apidx + 0];
+                int polyStart = 2 * maxVertsPerPoly * i;
+                int firstVert = field.polys[polyStart + 0];
 
-                for (int j = 2; j < maxVertsPerPoly && field.polys[apidx + j] != -1; j++) {
-                    indices.Add(apidx1);
-                    indices.Add(field.polys[apidx + j - 1]);
-                    indices.Add(field.polys[apidx + j]);
+                for (int j = 2; j < maxVertsPerPoly && field.polys[polyStart + j] != -1; j++) {
+                    indices.Add(firstVert);
+                    indices.Add(field.polys[polyStart + j - 1]);
+                    indices.Add(field.polys[polyStart + j]);
                 }
             }
 
