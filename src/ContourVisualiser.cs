@@ -69,13 +69,13 @@ namespace Base.Nav {
 
                     // Height is scaled by cell height and the ground plane by cell size, as in
                     // TranslatePolygons.
-                    var bbx = new Vector3(bx, 0f, bz) * area.CellSize + Vector3.up * (by * area.CellHeight);
-                    var aax = new Vector3(ax, 0f, az) * area.CellSize + Vector3.up * (ay * area.CellHeight);
-                    var ay0 = area.Origin + bbx;
-                    var ax0 = area.Origin + aax;
+                    var bOffset = new Vector3(bx, 0f, bz) * area.CellSize + Vector3.up * (by * area.CellHeight);
+                    var aOffset = new Vector3(ax, 0f, az) * area.CellSize + Vector3.up * (ay * area.CellHeight);
+                    var bWorld = area.Origin + bOffset;
+                    var aWorld = area.Origin + aOffset;
 
-                    Gizmos.DrawLine(ay0, ax0);
-                    Gizmos.DrawSphere(ay0, radius);
+                    Gizmos.DrawLine(bWorld, aWorld);
+                    Gizmos.DrawSphere(bWorld, radius);
                     ax = bx; ay = by; az = bz;
                 }
             }

@@ -17,12 +17,12 @@ namespace Base.Nav
             float unitsPerCell = config.DeviationThreshold / area.CellSize;
             float deviationSq = unitsPerCell * unitsPerCell;
 
-            int numCells = sourceVerts.Count / 4;
-            int r = inoutResultVerts.Count / 4;
+            int numSourceVerts = sourceVerts.Count / 4;
+            int numResultVerts = inoutResultVerts.Count / 4;
 
-            for(int v = 0; v < r; )
+            for(int v = 0; v < numResultVerts; )
             {
-                int u = (v + 1) % r;
+                int u = (v + 1) % numResultVerts;
 
                 int r1x = inoutResultVerts[v * 4 + 0];
                 int r1z = inoutResultVerts[v * 4 + 2];
@@ -32,7 +32,7 @@ namespace Base.Nav
                 int r2i = inoutResultVerts[u * 4 + 3];
 
                 //Iterate through all source null edges
-                int i = (r1i + 1) % numCells;
+                int i = (r1i + 1) % numSourceVerts;
                 float maxDeviation = 0;
                 int maxVertIndex = -1;
 
@@ -46,7 +46,7 @@ namespace Base.Nav
                             maxDeviation = d;
                             maxVertIndex = i;
                         }
-                        i = (i + 1) % numCells;
+                        i = (i + 1) % numSourceVerts;
                     }
                 }
 
@@ -58,7 +58,7 @@ namespace Base.Nav
                     inoutResultVerts.Insert((v + 1) * 4 + 3, maxVertIndex);
 
                     // v is not advanced, so the new segment v to v+1 is checked again.
-                    r++;
+                    numResultVerts++;
                 }
                 else
                 {
