@@ -96,7 +96,7 @@ namespace Base.Nav
                     Vector3 offset = Vector3.right * Mathf.Lerp(min.x, max.x, tx);
                     Gizmos.DrawLine(front + offset, back + offset);
                     // Stops after roughly 10000 lines so a fine grid does not stall the editor.
-                    if (++lines > 10000f) return;
+                    if (++lines > 10000) return;
                 }
 
                 for (int z = 0; z <= depthCells; z++)
@@ -105,7 +105,7 @@ namespace Base.Nav
                     Vector3 offset = Vector3.forward * Mathf.Lerp(min.z, max.z, tz);
                     Gizmos.DrawLine(left + offset, right + offset);
                     lines++;
-                    if (lines > 10000f) return;
+                    if (lines > 10000) return;
                 }
             }
         }

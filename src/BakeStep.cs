@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 
 namespace Base.Nav
 {
@@ -91,8 +92,8 @@ namespace Base.Nav
         /// </summary>
         protected BakeStepContainer(IEnumerable<IBakeStep> steps)
         {
-            substeps = System.Linq.Enumerable.ToArray(steps);
-            Info = new StepInfo(GetType().Name, System.Linq.Enumerable.Select(substeps, s => s.Info));
+            substeps = steps.ToArray();
+            Info = new StepInfo(GetType().Name, substeps.Select(s => s.Info));
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 namespace Base.Nav
 {
@@ -24,7 +25,7 @@ namespace Base.Nav
         /// </summary>
         public int[] triangleRegions;
 
-        public void GetTriangleVerts(int idx, out UnityEngine.Vector3 v0, out UnityEngine.Vector3 v1, out UnityEngine.Vector3 v2)
+        public void GetTriangleVerts(int idx, out Vector3 v0, out Vector3 v1, out Vector3 v2)
         {
             var indiceA = this.indices[3 * idx];
             var indiceB = this.indices[3 * idx + 1];

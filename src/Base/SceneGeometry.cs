@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 using UnityEngine;
@@ -52,14 +53,14 @@ namespace Base
         /// Only enabled renderers with a MeshFilter and a shared mesh are read; each call replaces
         /// all stored data rather than appending.
         /// </summary>
-        public void Build(System.Collections.Generic.IEnumerable<MeshRenderer> renderers)
+        public void Build(IEnumerable<MeshRenderer> renderers)
         {
             // Maps each world-space position to its index so that equal positions from different
             // meshes share one vertex.
-            System.Collections.Generic.Dictionary<Vector3, int> vertsOrdered = new System.Collections.Generic.Dictionary<Vector3, int>();
-            System.Collections.Generic.List<int> inds = new System.Collections.Generic.List<int>();
-            System.Collections.Generic.List<Vector3> verts = new System.Collections.Generic.List<Vector3>();
-            System.Collections.Generic.List<int> meshInds = new System.Collections.Generic.List<int>();
+            Dictionary<Vector3, int> vertsOrdered = new Dictionary<Vector3, int>();
+            List<int> inds = new List<int>();
+            List<Vector3> verts = new List<Vector3>();
+            List<int> meshInds = new List<int>();
 
             // The w of 1 makes the matrix product apply translation as well as rotation and scale.
             Vector4 V4(Vector3 v) => new Vector4(v.x, v.y, v.z, 1);
@@ -144,7 +145,7 @@ namespace Base
         /// Returns the existing index for a known position, or appends it with index equal to the
         /// current count.
         /// </summary>
-        int GetVertIndex(System.Collections.Generic.Dictionary<Vector3, int> vertices, Vector3 vertex)
+        int GetVertIndex(Dictionary<Vector3, int> vertices, Vector3 vertex)
         {
             if (vertices.TryGetValue(vertex, out int vertIndex)) return vertIndex;
 
