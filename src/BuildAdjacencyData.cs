@@ -34,13 +34,13 @@ namespace Base.Nav {
 				for (int edgeIdx = 0 ; edgeIdx < polyField.MaxVertsPerPoly ; edgeIdx++) {
 					int v = polyField.polys[p0 + edgeIdx];
 
-					if (v == -1) {
+					if (v == PolyMeshField.NULL_INDEX) {
 						break;
 					}
 
 					int nextVertIdx;
 
-					if (edgeIdx + 1 >= polyField.MaxVertsPerPoly || polyField.polys[p0 + edgeIdx + 1] == -1) {
+					if (edgeIdx + 1 >= polyField.MaxVertsPerPoly || polyField.polys[p0 + edgeIdx + 1] == PolyMeshField.NULL_INDEX) {
 						nextVertIdx = polyField.polys[p0]; // wrap around
 					} else {
 						nextVertIdx = polyField.polys[p0 + edgeIdx + 1];
@@ -70,13 +70,13 @@ namespace Base.Nav {
 
 				for (int j = 0 ; j < polyField.MaxVertsPerPoly ; j++) {
 					int vertexIdx = polyField.polys[poly0Offset + j];
-					if (vertexIdx == -1) {
+					if (vertexIdx == PolyMeshField.NULL_INDEX) {
 						break;
 					}
 
 					int nextVertIdx;
 
-					if (j + 1 >= polyField.MaxVertsPerPoly || polyField.polys[poly0Offset + j + 1] == -1) {
+					if (j + 1 >= polyField.MaxVertsPerPoly || polyField.polys[poly0Offset + j + 1] == PolyMeshField.NULL_INDEX) {
 						nextVertIdx = polyField.polys[poly0Offset]; // wrap around
 					} else {
 						nextVertIdx = polyField.polys[poly0Offset + j + 1];

@@ -51,13 +51,13 @@ namespace Base.Nav {
             //Allocate arrays for the final vertex amount
             //how many verts used up in total; gives the next free pointer
             int[] rawVertsBuffer = new int[sourceVertCount * 3];
-            int totalRawVertCount = default;
+            int totalRawVertCount = 0;
 
             // Unused polygon slots stay -1, which GetPolyVertCount reads as the end of a polygon.
-            var polygonsFlatArray = Enumerable.Repeat(-1, maxPossiblePolygons * config.MaxVertPerPoly).ToArray();
+            var polygonsFlatArray = Enumerable.Repeat(UNDEFINED, maxPossiblePolygons * config.MaxVertPerPoly).ToArray();
             //how many polys currently bought into mesh; gives next free poly
             int[] regionsFlatArray = new int[maxPossiblePolygons];
-            int totalPolygonsCount = default;
+            int totalPolygonsCount = 0;
 
             int[] rawPolyVertMappings = new int[maxVertsPerContour];
             //Vertex coordinates mapped to their index in the raw verts buffer
@@ -73,7 +73,7 @@ namespace Base.Nav {
             //list is set to the max possible size to make merging faster
             int[] flatMergedPolygons = new int[(maxVertsPerContour + 1) * config.MaxVertPerPoly];
 
-            int trianglesCount = default;
+            int trianglesCount = 0;
             int[] mergeResult = new int[3];
             int[] flatMergingPairs = new int[config.MaxVertPerPoly];
 
@@ -250,7 +250,7 @@ namespace Base.Nav {
 
         private void WarnAboutMissingContours() {
             if (invalidContours.Count > 0) {
-                StringBuilder sb = (new StringBuilder("Not all polygons were generated. Skipped "))
+                StringBuilder sb = new StringBuilder("Not all polygons were generated. Skipped ")
                     .Append(invalidContours.Count)
                     .Append(" region(s) (");
 
@@ -363,7 +363,7 @@ namespace Base.Nav {
             int count = inoutIndices.Count;
             while (count > 3) {
                 int minLen = -1;
-                int minIdx = -1;
+                int minIdx = UNDEFINED;
                 for (int i = 0; i < inoutIndices.Count; i++) {
                     int i1 = GetNextIndex(i, inoutIndices.Count);
                     if ((inoutIndices[i1] & FLAG) != FLAG) {

@@ -37,7 +37,7 @@ namespace Base.Nav {
                 int polyStart = 2 * maxVertsPerPoly * i;
                 int firstVert = field.polys[polyStart + 0];
 
-                for (int j = 2; j < maxVertsPerPoly && field.polys[polyStart + j] != -1; j++) {
+                for (int j = 2; j < maxVertsPerPoly && field.polys[polyStart + j] != PolyMeshField.NULL_INDEX; j++) {
                     indices.Add(firstVert);
                     indices.Add(field.polys[polyStart + j - 1]);
                     indices.Add(field.polys[polyStart + j]);
