@@ -28,12 +28,12 @@ namespace Base.Nav
             loaded = true;
         }
 
-        public static IEnumerable<HeightSpanSolid> AllSpans(GridCollection<HeightSpanSolid> Spans)
+        public static IEnumerable<HeightSpanSolid> AllSpans(GridCollection<HeightSpanSolid> spans)
         {
-            for (int depthIndex = 0; depthIndex < Spans.DepthCount; depthIndex++)
-            for (int widthIndex = 0; widthIndex < Spans.WidthCount; widthIndex++)
+            for (int depthIndex = 0; depthIndex < spans.DepthCount; depthIndex++)
+            for (int widthIndex = 0; widthIndex < spans.WidthCount; widthIndex++)
             {
-                var span = Spans[widthIndex, depthIndex];
+                var span = spans[widthIndex, depthIndex];
                 while (span)
                 {
                     yield return span;
